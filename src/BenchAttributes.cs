@@ -1,0 +1,7 @@
+namespace InstrumentInterface
+{
+	public enum BenchAttributes
+	{
+		SimulatorAttribute = 0
+	}
+}

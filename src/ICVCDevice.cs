@@ -1,0 +1,7 @@
+namespace InstrumentInterface
+{
+    public interface ICVCDevice
+    {
+        string CVCSerialNumber { get; }
+    }
+}
