@@ -1,5 +1,4 @@
 using System;
-using RobsonDefines;
 
 namespace InstrumentInterface
 {

@@ -1,6 +1,5 @@
 using System;
 using ParamObj;
-using RobsonDefines;
 
 namespace InstrumentInterface
 {
