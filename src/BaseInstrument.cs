@@ -279,14 +279,15 @@ namespace InstrumentInterface
             bool retVal = false;
             try
             {
+                // Whatever stands under the name is detached first, so no object is subscribed
+                // twice or after it is replaced.
+                RemoveParameterObject(POName);
                 // A device's hardware changes are re-raised as this instrument's HardwareChange.
-                // Adding the same device twice subscribes it twice.
                 if (PO != null && PO is IDevice)
                 {
                     (PO as IDevice).HardwareChange += new HardwareChangeHandler(iDev_HardwareChange);
                 }
-                // Keys are lower-cased, so lookups ignore case. An existing key is replaced, and
-                // the handler on the object it replaces is left attached.
+                // Keys are lower-cased, so lookups ignore case. An existing key is replaced.
                 string key = POName.ToLowerInvariant();
                 m_ParameterObjects[key] = PO;
                 retVal = true;
@@ -955,8 +956,8 @@ namespace InstrumentInterface
         /// <returns>nonzero if device ready, 0 if not ready</returns>
         public virtual int WaitForDeviceToBeReady(IInstrument Instrument, bool UICanBeShown)
         {
-            // Starts at -1 (all bits set), so the AND keeps the first active result. Example: 1 &
-            // 2 gives 0, which reads as not ready even though each device returned nonzero.
+            // Starts at -1, which stays when no device is active; otherwise it holds the last
+            // active device's answer.
             int ret = -1;
             // look through the parameter objects in Parameter Object
             foreach (KeyValuePair<string, ParamObject> kv in this.ParameterObjects)
@@ -965,7 +966,7 @@ namespace InstrumentInterface
                 {
                     IDevice gd = kv.Value as IDevice;
                     if (gd.Active)
-                        ret &= gd.WaitForDeviceToBeReady(Instrument, UICanBeShown);
+                        ret = gd.WaitForDeviceToBeReady(Instrument, UICanBeShown);
                     // Stops at the first zero so later devices are not asked to wait.
                     if (ret == 0)
                         break;
@@ -1271,8 +1272,8 @@ namespace InstrumentInterface
                 if (hct != HardwareChangeEventType.DeviceNotReady)
                 {
                     HardwareEventArgs hea = new HardwareEventArgs(hct, this);
-                    // Raised directly on the monitor thread, not through m_asyncOpStatusMonitor.
-                    RaiseHardwareEvents(hea);
+                    // Posted through m_asyncOpStatusMonitor to the thread that started the monitor.
+                    ReportHardwareChange(hea);
                 }
                 lastCheck = check;
 

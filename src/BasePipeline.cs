@@ -28,9 +28,12 @@ namespace InstrumentInterface
 
         public BasePipeline(IList<IPipelineStage> lst)
         {
-            // Copies the given stages but does not subscribe to their StateChange, unlike Add and
-            // Insert.
+            // Copies the given stages and subscribes to their StateChange, as Add and Insert do.
             m_List = new List<IPipelineStage>(lst);
+            foreach (IPipelineStage ps in m_List)
+            {
+                ps.StateChange += new HasChangedHandler(this.OnStateChange);
+            }
         }
 
         #region state ops
@@ -191,7 +194,8 @@ namespace InstrumentInterface
             set
             {
                 IPipelineStage ps = value;
-                // The stage being replaced keeps its subscription.
+                // The stage being replaced is detached, as RemoveAt does.
+                m_List[index].StateChange -= new HasChangedHandler(this.OnStateChange);
                 ps.StateChange += new HasChangedHandler(this.OnStateChange);
                 m_List[index] = (IPipelineStage)ps;
             }
