@@ -1,5 +1,4 @@
 using System;
-using ParamObj;
 using Xunit;
 
 namespace InstrumentInterface.Tests
