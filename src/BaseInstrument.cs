@@ -1136,10 +1136,10 @@ namespace InstrumentInterface
             {
                 Thread.CurrentThread.CurrentUICulture = Thread.CurrentThread.CurrentCulture;
             }
+            SendOrPostCallback completionMethodDelegate = completionMethodObject as SendOrPostCallback;
+            BaseCollectState state0 = GetParameterObject("PipelineState") as BaseCollectState;
             try
             {
-                SendOrPostCallback completionMethodDelegate = completionMethodObject as SendOrPostCallback;
-                BaseCollectState state0 = GetParameterObject("PipelineState") as BaseCollectState;
                 if (state0 != null && state0.Pipeline != null)
                 {
                     // A zero result counts as a user cancel and the pipeline is not run.
@@ -1161,6 +1161,19 @@ namespace InstrumentInterface
                         // Null on the synchronous path, where Start raises completion itself.
                         completionMethodDelegate(state0);
                     }
+                }
+            }
+            catch (Exception except)
+            {
+                // A failing device or stage ends the run as Error here, on whichever thread ran
+                // it, so Start never sees it after the mutex is released, and a worker thread
+                // still posts its completion.
+                m_CollectStatus = OperationStatus.Error;
+                LastOperationError = except.Message;
+                LastOperationErrAddl = except.ToString();
+                if (completionMethodDelegate != null)
+                {
+                    completionMethodDelegate(state0);
                 }
             }
             finally

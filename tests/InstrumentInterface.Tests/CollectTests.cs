@@ -125,6 +125,28 @@ namespace InstrumentInterface.Tests
         }
 
         [Fact]
+        public void AStageThatThrowsEndsTheRunWithAnErrorCompletionOnEitherThread()
+        {
+            foreach (bool async in new bool[] { false, true })
+            {
+                TestInstrument instrument = instrumentWith(new TestStage(delegate(IInstrument i)
+                {
+                    throw new InvalidOperationException("stage failed");
+                }));
+                Recorder events = new Recorder(instrument);
+                using (QueueContext context = new QueueContext())
+                {
+                    instrument.Start(async);
+                    Assert.True(context.RunUntil(delegate { return events.Completions.Count == 1; }));
+                }
+
+                Assert.Equal(OperationEventType.Error, events.Completions[0].EventType);
+                Assert.Equal("stage failed", events.Completions[0].Errors);
+                Assert.Equal(InstrumentStatus.Ready, instrument.Status);
+            }
+        }
+
+        [Fact]
         public void ASecondStartIsRefusedWhileARunHoldsTheInstrument()
         {
             ManualResetEvent gate = new ManualResetEvent(false);
