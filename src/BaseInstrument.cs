@@ -428,7 +428,6 @@ namespace InstrumentInterface
         {
             // Must leave with the mutex held only if a worker thread was started. Every other
             // path, including the synchronous DoPipeline path, releases it before returning.
-            LastOperationErrAddl = "";
             // if we have already detected a comm error, don't do it again!
             if (Status == InstrumentStatus.CommunicationError)
             {
@@ -438,16 +437,14 @@ namespace InstrumentInterface
             // verify that the instrument is available
             else if (!m_Exclusive.WaitOne(2500, false))
             {
-                m_CollectStatus = OperationStatus.Error;
-                LastOperationError = "Instrument is already in use.";
-                // Even a refused start raises CompleteCollect, so callers waiting on completion
-                // always hear back.
-                RaiseCollectComplete(null);
+                // A refused start leaves the status, error and events to the run that holds the
+                // instrument, and only returns false.
                 return false;
             }
             bool ries = true;
             try
             {
+                LastOperationErrAddl = "";
                 m_CollectStatus = OperationStatus.Error;
                 m_Halted.Reset();
                 // cannot use member variable because the operation is launched and then this call returns.

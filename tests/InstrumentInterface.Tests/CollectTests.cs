@@ -161,12 +161,14 @@ namespace InstrumentInterface.Tests
                 Assert.True(instrument.Start(true));
 
                 Assert.False(instrument.Start(false));
-                Assert.Equal("Instrument is already in use.", instrument.LastOperationError);
-                Assert.Equal(OperationEventType.Error, Assert.Single(events.Completions).EventType);
+                // The refusal leaves the running run's status and events alone.
+                Assert.Equal(0, instrument.LastOperationError);
+                Assert.Empty(events.Completions);
 
                 gate.Set();
-                Assert.True(context.RunUntil(delegate { return events.Completions.Count == 2; }));
+                Assert.True(context.RunUntil(delegate { return events.Completions.Count == 1; }));
             }
+            Assert.Equal(OperationEventType.Completion, events.Completions[0].EventType);
         }
 
         [Fact]
