@@ -1270,6 +1270,10 @@ namespace InstrumentInterface
                         // Runs while holding the mutex, so it never overlaps a pipeline run.
                         StatusCheck();
                     }
+                    catch (Exception)
+                    {
+                        // A failing hardware query must not end the monitor's thread.
+                    }
                     finally
                     {
                         m_Exclusive.ReleaseMutex();

@@ -72,6 +72,7 @@ namespace InstrumentInterface.Tests
     public class TestInstrument : BaseInstrument
     {
         public int StatusChecks;
+        public bool StatusCheckFails;
 
         public TestInstrument()
         {
@@ -90,6 +91,10 @@ namespace InstrumentInterface.Tests
         protected override void StatusCheck()
         {
             Interlocked.Increment(ref StatusChecks);
+            if (StatusCheckFails)
+            {
+                throw new InvalidOperationException("no answer");
+            }
         }
     }
 

@@ -26,6 +26,8 @@ namespace InstrumentInterface.Tests
         public void TheMonitorReportsEachChangeOnceThroughTheContextThatStartedIt()
         {
             TestInstrument instrument = new TestInstrument();
+            // Every hardware query fails, and the monitor goes on.
+            instrument.StatusCheckFails = true;
             Recorder events = new Recorder(instrument);
             using (QueueContext context = new QueueContext())
             {
